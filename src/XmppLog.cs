@@ -12,8 +12,8 @@ namespace agsXMPP
             get
             {
                 FileInfo info = new FileInfo(System.Reflection.Assembly.GetEntryAssembly().Location);
-                // A trailing backslash is added so callers can append folder names directly.
-                return info.Directory.FullName + @"\";
+                // A trailing slash is added so callers can append folder names directly.
+                return info.Directory.FullName + "/";
             }
         }
 
@@ -27,9 +27,9 @@ namespace agsXMPP
             {
                 StreamWriter output  = null;
                 
-                string path = CURRENT_PATH + @"log\";
+                string path = CURRENT_PATH + "log/";
                 string dir = path + "Xmpp";
-                string fileName = dir + @"\" + System.DateTime.Now.ToString("yyyyMMdd") + ".log";
+                string fileName = dir + "/" + System.DateTime.Now.ToString("yyyyMMdd") + ".log";
 
                 try
                 {
@@ -89,7 +89,7 @@ namespace agsXMPP
             long  minDate = Convert.ToInt64(System.DateTime.Now.AddDays(-7).ToString("yyyyMMdd"));
             // Only these sibling folders are pruned. The Xmpp folder this class writes is never
             // cleaned by age.
-            string[] fileDir = { dir + @"\Json", dir + @"\Err", dir + @"\OtherInfo" };
+            string[] fileDir = { dir + "/Json", dir + "/Err", dir + "/OtherInfo" };
             foreach (string logDir in fileDir)
             {
                 try
@@ -147,8 +147,8 @@ namespace agsXMPP
             {
                 // Copying then deleting frees the day's name, so the next write starts a new file.
                 // The copy is numbered one past the highest backup found, e.g. max 2 gives "(3)".
-                File.Copy(dir + @"\" + filename + ".log", dir + @"\" + filename + "("+(max + 1) +")"+ ".log");
-                File.Delete(dir + @"\" + filename + ".log");
+                File.Copy(dir + "/" + filename + ".log", dir + "/" + filename + "("+(max + 1) +")"+ ".log");
+                File.Delete(dir + "/" + filename + ".log");
             }
             catch { }             
         }

@@ -72,7 +72,7 @@ namespace agsXMPP.LansaRen
                         item = new MedChatItem(direction, msg, MedMessageType.FILE, talkType);
                         break;
                     case "VIDEO":
-                        item = new MedChatItem(direction, msg, MedMessageType.VOICE, talkType);
+                        item = new MedChatItem(direction, msg, MedMessageType.VIDEO, talkType);
                         break;
 
                     case "URL":

@@ -15,7 +15,6 @@ using agsXMPP.protocol.client;
 using agsXMPP.protocol.iq.agent;
 using agsXMPP.protocol.iq.roster;
 using agsXMPP.protocol.iq.vcard;
-using agsXMPP.protocol.iq.version;
 using agsXMPP.Net;
 using agsXMPP.Sasl;
 using agsXMPP.protocol.iq.disco;

@@ -2,7 +2,6 @@ using agsXMPP;
 using agsXMPP.Xml;
 using agsXMPP.Xml.Dom;
 using agsXMPP.protocol.client;
-using agsXMPP.util;
 namespace agsXMPP.protocol.iq.rereplease
 {
 	/// <summary>

@@ -1,0 +1,8 @@
+namespace agsXMPP.LansaRen
+{
+    public enum ChatDirection
+    {
+        IN,
+        OUT
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace agsXMPP.Sasl
+{
+    /// <summary>
+    /// Raised as SASL authentication starts.
+    /// </summary>
+    public class SaslEventArgs : EventArgs
+    {
+    }
+}

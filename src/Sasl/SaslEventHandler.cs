@@ -1,0 +1,4 @@
+namespace agsXMPP.Sasl
+{
+    public delegate void SaslEventHandler(object sender, SaslEventArgs args);
+}

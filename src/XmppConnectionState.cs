@@ -1,0 +1,14 @@
+namespace agsXMPP
+{
+    public enum XmppConnectionState
+    {
+        Disconnected,
+        Connecting,
+        Connected,
+        Registering,
+        Authenticating,
+        Authenticated,
+        Binding,
+        SessionStarted
+    }
+}

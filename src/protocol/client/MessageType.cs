@@ -1,0 +1,11 @@
+namespace agsXMPP.protocol.client
+{
+    public enum MessageType
+    {
+        normal,
+        error,
+        chat,
+        groupchat,
+        headline
+    }
+}

@@ -1,0 +1,10 @@
+namespace agsXMPP.protocol.x.data
+{
+    public enum XDataFormType
+    {
+        form,
+        submit,
+        cancel,
+        result
+    }
+}
