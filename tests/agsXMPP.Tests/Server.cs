@@ -1,5 +1,4 @@
 using System;
-using System.Threading;
 using agsXMPP;
 using agsXMPP.LansaRen;
 
@@ -24,7 +23,7 @@ namespace agsXMPP.Tests
         /// <summary>
         /// A peer connection of the library, logged in; registers the account first when asked.
         /// </summary>
-        public static XmppClientConnection Peer(string user, bool register = true)
+        public static XmppClientConnection Peer(string user, bool register = true, string resource = "peer")
         {
             XmppClientConnection con = new XmppClientConnection();
             con.ConnectServer = Host;
@@ -32,7 +31,7 @@ namespace agsXMPP.Tests
             con.Port = PlainPort;
             con.Username = user;
             con.Password = Password;
-            con.Resource = "peer";
+            con.Resource = resource;
             con.RegisterAccount = register;
             Waiter login = new Waiter();
             con.OnLogin += s => login.Set(s);
