@@ -35,5 +35,10 @@ namespace agsXMPP.Tests
         {
             Assert.True(m_Raised.Wait(TimeSpan.FromSeconds(seconds)), "the event was not raised");
         }
+
+        public static void Until(Func<bool> condition)
+        {
+            Assert.True(SpinWait.SpinUntil(condition, TimeSpan.FromSeconds(10)), "the condition did not come true");
+        }
     }
 }
