@@ -3,4 +3,5 @@
 set -e
 cd "$(dirname "$0")"
 bash server/start.sh
+dotnet build examples/Chat
 dotnet test tests/agsXMPP.Tests
