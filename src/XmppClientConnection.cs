@@ -166,8 +166,12 @@ namespace agsXMPP
             remove { m_ClientSocket.OnSend -= value; }
         }
 
+        /// <summary>
+        /// Connects anew, closing first a connection that is still open.
+        /// </summary>
         public void Open()
         {
+            Close();
             int generation;
             lock (m_Lock)
                 generation = ++m_Generation;

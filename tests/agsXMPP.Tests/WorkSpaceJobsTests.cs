@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Collections.ObjectModel;
 using System.Text;
 using agsXMPP.LansaRen;
@@ -94,6 +95,35 @@ namespace agsXMPP.Tests
             withForm.AddChild(data);
             m_Peer.Send(withForm);
             form.Wait();
+        }
+
+        [Fact]
+        public void OwnResourcesAndBytestreamDataAreLeftAlone()
+        {
+            System.Collections.Generic.List<string> bodies = new System.Collections.Generic.List<string>();
+            m_Ws.MessageArrived += (s, e) => { lock (bodies) bodies.Add(((MessageArrivedEventArgs)e).Message.Body); };
+            XmppClientConnection other = Server.Peer(m_User, false, "other");
+            foreach (MessageType type in new[] { MessageType.chat, MessageType.groupchat })
+            {
+                Message own = new Message();
+                own.Type = type;
+                own.To = m_Ws.Con.MyJID;
+                own.Body = "MESSAGE_" + type;
+                other.Send(own);
+            }
+            for (int i = 0; i < 2; i++)
+            {
+                Message fromPeer = new Message();
+                fromPeer.Type = MessageType.chat;
+                fromPeer.To = m_Ws.Con.MyJID;
+                fromPeer.Body = "MESSAGE_" + i;
+                if (i == 0)
+                    fromPeer.AddChild(new agsXMPP.protocol.extensions.ibb.Data());
+                m_Peer.Send(fromPeer);
+            }
+            Waiter.Until(() => { lock (bodies) return bodies.Count == 2; });
+            other.Close();
+            Assert.Equal(new[] { "MESSAGE_1", "MESSAGE_groupchat" }, bodies.OrderBy(b => b));
         }
 
         [Fact]
