@@ -36,6 +36,8 @@ namespace agsXMPP
         private int m_Generation;
         private bool m_Authenticated;
         private bool m_Registering;
+        private Thread m_Thread;
+        private ManualResetEventSlim m_Ended = new ManualResetEventSlim(true);
 
         public event XmlHandler OnReadXml;
         public event XmlHandler OnWriteXml;
@@ -177,14 +179,16 @@ namespace agsXMPP
                 generation = ++m_Generation;
             m_Authenticated = false;
             m_Registering = RegisterAccount;
+            m_Ended.Reset();
             SetState(XmppConnectionState.Connecting);
-            Thread thread = new Thread(() => Run(generation));
-            thread.IsBackground = true;
-            thread.Start();
+            m_Thread = new Thread(() => Run(generation));
+            m_Thread.IsBackground = true;
+            m_Thread.Start();
         }
 
         /// <summary>
-        /// Ends the stream and the socket; raises OnClose.
+        /// Ends the stream, waiting a little for the server to end its own so that nothing sent
+        /// before is lost, then the socket; raises OnClose.
         /// </summary>
         public void Close()
         {
@@ -197,6 +201,8 @@ namespace agsXMPP
                 catch (Exception)
                 {
                 }
+                if (Thread.CurrentThread != m_Thread)
+                    m_Ended.Wait(TimeSpan.FromSeconds(2));
             }
             Disconnect(m_Generation);
         }
@@ -260,6 +266,7 @@ namespace agsXMPP
                 SetState(XmppConnectionState.Disconnected);
                 if (OnSocketError != null)
                     OnSocketError(this, ex);
+                m_Ended.Set();
                 return;
             }
             SetState(XmppConnectionState.Connected);
@@ -498,6 +505,7 @@ namespace agsXMPP
                 OnXmppConnectionStateChanged(this, XmppConnectionState.Disconnected);
             if (OnClose != null)
                 OnClose(this);
+            m_Ended.Set();
         }
     }
 }

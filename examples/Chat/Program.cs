@@ -56,7 +56,6 @@ namespace Chat
                 {
                     ws.SendMessage(args[3] + "@" + Domain, "MESSAGE_" + args[4], MessageType.chat);
                     Console.WriteLine("sent to " + args[3] + ": " + args[4]);
-                    Thread.Sleep(500);
                 }
                 else
                 {

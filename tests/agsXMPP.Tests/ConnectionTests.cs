@@ -35,7 +35,10 @@ namespace agsXMPP.Tests
         {
             string user = Server.NewUser();
             XmppClientConnection setup = Server.Peer(user);
+            Waiter pushed = new Waiter();
+            setup.OnRosterItem += (s, item) => pushed.Set(s, item);
             setup.RosterManager.AddRosterItem(Server.JidOf("friend"));
+            pushed.Wait();
             setup.Close();
 
             WorkSpace ws = WorkSpace.Instance;

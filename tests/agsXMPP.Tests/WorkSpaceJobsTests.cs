@@ -239,7 +239,7 @@ namespace agsXMPP.Tests
             new DiscoManager(m_Peer).DiscoverInformation(m_Ws.Con.MyJID, (s, iq, d) => info.Set(s, iq), null);
             info.Wait();
             DiscoInfo answer = (DiscoInfo)((IQ)info.Args).Query;
-            Assert.True(answer.HasFeature(Uri.MUC));
+            Assert.True(answer.HasFeature(Uri.MUC) && answer.HasFeature(Uri.DISCO_INFO) && answer.HasFeature(Uri.DISCO_ITEMS));
             Xml.Dom.Element identity = answer.SelectSingleElement(typeof(DiscoIdentity));
             Assert.Equal("client mobile pc", identity.GetAttribute("category") + " " + identity.GetAttribute("type") + " " + identity.GetAttribute("name"));
 
