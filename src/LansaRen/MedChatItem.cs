@@ -217,10 +217,10 @@ namespace agsXMPP.LansaRen
                 switch (direction)
                 {
                     case ChatDirection.IN:
-                        // In a room the sender's nickname is the From resource, so From must carry
-                        // a resource. If the nickname is a JID, only the part before the first '@'
-                        // is kept: "u1@host" gives "u1".
-                        if (msg.From.Resource.Contains("@")) //type:如果是JID
+                        // In a room the sender's nickname is the From resource; a message from the
+                        // room itself has none, and leaves the user empty. If the nickname is a JID,
+                        // only the part before the first '@' is kept: "u1@host" gives "u1".
+                        if (msg.From.Resource != null && msg.From.Resource.Contains("@")) //type:如果是JID
                         {
                             int n = msg.From.Resource.IndexOf("@");
                             m_sMsgFromUser = msg.From.Resource.Substring(0, n);

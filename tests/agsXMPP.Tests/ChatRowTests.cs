@@ -65,6 +65,9 @@ namespace agsXMPP.Tests
             Assert.Equal("alice", item.MessageFromUser);
             Assert.Equal("room@conference.localhost", item.MessageFromResource);
             Assert.Equal(MessageType.groupchat, item.TalkType);
+            MedChatItem fromRoom = MessageHandle.GetChatItem(ChatDirection.IN, Msg("MESSAGE_room notice", MessageType.groupchat, "room@conference.localhost"));
+            Assert.Equal("room notice", fromRoom.MessageBody);
+            Assert.Equal("room@conference.localhost", fromRoom.MessageFromResource);
         }
 
         [Fact]

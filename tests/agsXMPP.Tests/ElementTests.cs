@@ -89,6 +89,9 @@ namespace agsXMPP.Tests
             Assert.Equal(iq.Id, back.Id);
             Assert.Equal("5", back.Rereplease.Total);
             Assert.Equal("2", back.Rereplease.NoRotal);
+            iq.Rereplease = new Rereplease();
+            iq.Rereplease.Sale = "7";
+            Assert.Equal("7", ((IQ)StreamParser.Parse(iq.ToString())).Rereplease.Sale);
 
             IQ detail = new IQ(IqType.get);
             detail.AddChild(new UserDetail());

@@ -21,7 +21,7 @@ namespace agsXMPP.protocol.iq.rereplease
 		public override Rereplease Rereplease
 		{
 			get { return rereplease; }
-            set { ReplaceChild(value); }
+            set { rereplease = value; ReplaceChild(value); }
 		}
 	}
 }
