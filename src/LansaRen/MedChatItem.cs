@@ -447,7 +447,7 @@ namespace agsXMPP.LansaRen
                     m_sMsgUrl = objSound.GetValue("url").ToString();
                     // When a TimeLong value is present, the duration label is that value followed
                     // by ″, so 12 gives "12″". Otherwise the label is empty.
-                    if (objSound.Property("TimeLong") != null && objSound.Property("TimeLong").ToString() != "")
+                    if (objSound.Property("TimeLong") != null && objSound.GetValue("TimeLong").ToString() != "")
                         m_timelong = objSound.GetValue("TimeLong").ToString() + "″";
                     else
                         m_timelong = "";

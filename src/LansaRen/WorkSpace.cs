@@ -544,7 +544,9 @@ namespace agsXMPP.LansaRen
         private void SetDiscoInfo()
         {
             // In this constructor the arguments are type, name and category, so the category is
-            // client and the type is mobile.
+            // client and the type is mobile. What an earlier login added is taken out first.
+            m_XmppCon.DiscoInfo.RemoveTag(typeof(DiscoIdentity));
+            m_XmppCon.DiscoInfo.RemoveTag(typeof(DiscoFeature));
             m_XmppCon.DiscoInfo.AddIdentity(new DiscoIdentity("mobile", this.m_sClientName, "client"));// or softphone or something else
             m_XmppCon.DiscoInfo.AddFeature(new DiscoFeature("http://jabber.org/protocol/disco#info"));
             m_XmppCon.DiscoInfo.AddFeature(new DiscoFeature("http://jabber.org/protocol/disco#items"));
@@ -958,6 +960,10 @@ namespace agsXMPP.LansaRen
         private void m_XmppCon_OnError(object sender, Exception ex)
         {
             string str = ex.Message;
+            if (ExceptionEvent != null)
+            {
+                ExceptionEvent(str, new EventArgs());
+            }
         }
 
         private void m_XmppCon_OnClose(object sender)
@@ -1324,10 +1330,11 @@ namespace agsXMPP.LansaRen
         public static bool Save(string sXMLFileName)
         {
             XmlSerializer serializer = new XmlSerializer(typeof(WorkSpace));
-            TextWriter writer = new StreamWriter(sXMLFileName);
-            // Serializes whatever instance Instance last created or Load last set.
-            serializer.Serialize(writer, m_instace);
-            writer.Close();
+            using (TextWriter writer = new StreamWriter(sXMLFileName))
+            {
+                // Serializes whatever instance Instance last created or Load last set.
+                serializer.Serialize(writer, m_instace);
+            }
             return true;
         }
 
@@ -1339,10 +1346,11 @@ namespace agsXMPP.LansaRen
         public static bool Load(string sXMLFileName)
         {
             XmlSerializer serializer = new XmlSerializer(typeof(WorkSpace));
-            TextReader reader = new StreamReader(sXMLFileName);
-            // Replaces the object that Instance returns from then on.
-            m_instace = (WorkSpace)serializer.Deserialize(reader);
-            reader.Close();
+            using (TextReader reader = new StreamReader(sXMLFileName))
+            {
+                // Replaces the object that Instance returns from then on.
+                m_instace = (WorkSpace)serializer.Deserialize(reader);
+            }
             return true;
         }
         /// <summary>

@@ -82,9 +82,9 @@ namespace agsXMPP.image
         {
             set
             {
-                // Encoded bytes are copied over the fixed 30-byte buffer without clearing it; a
-                // value longer than 30 bytes makes CopyTo throw, and a shorter one keeps any older
-                // bytes past its end.
+                // The fixed 30-byte buffer is cleared, then the encoded bytes are copied in; a
+                // value longer than 30 bytes makes CopyTo throw.
+                System.Array.Clear(sendId, 0, sendId.Length);
                 System.Text.Encoding.UTF8.GetBytes(value).CopyTo(sendId, 0);
             }
             get
@@ -103,7 +103,8 @@ namespace agsXMPP.image
         {
             set
             {
-                // The same 30-byte limit and overwrite-in-place rule as SendId apply here.
+                // The same 30-byte limit and clearing as SendId apply here.
+                System.Array.Clear(receverId, 0, receverId.Length);
                 System.Text.Encoding.UTF8.GetBytes(value).CopyTo(receverId, 0);
             }
             get
@@ -150,6 +151,7 @@ namespace agsXMPP.image
             set
             {
                 // The header marker is limited to 20 UTF-8 bytes; longer text throws.
+                System.Array.Clear(msgheader, 0, msgheader.Length);
                 System.Text.Encoding.UTF8.GetBytes(value).CopyTo(msgheader, 0);
             }
             get
@@ -170,6 +172,7 @@ namespace agsXMPP.image
             set
             {
                 // Only 50 bytes are available for the file type text.
+                System.Array.Clear(fileName, 0, fileName.Length);
                 System.Text.Encoding.UTF8.GetBytes(value).CopyTo(fileName, 0);
             }
             get
