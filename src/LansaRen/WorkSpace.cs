@@ -29,7 +29,7 @@ namespace agsXMPP.LansaRen
     {
 
         #region << MyRegion >>
-        private static WorkSpace m_instace;
+        private static WorkSpace m_instance;
         #endregion
 
         #region << EventHandlers >>
@@ -161,11 +161,11 @@ namespace agsXMPP.LansaRen
             {
                 // The first access creates the workspace and runs Init. Every later access returns
                 // that same object.
-                if (m_instace == null)
+                if (m_instance == null)
                 {
-                    m_instace = new WorkSpace();
+                    m_instance = new WorkSpace();
                 }
-                return m_instace;
+                return m_instance;
             }
         }
 
@@ -325,7 +325,6 @@ namespace agsXMPP.LansaRen
         {
             // A get with no To asks the server for this account's own card.
             VcardIq viq = new VcardIq(IqType.get);//VCARD
-            viq.From = m_XmppCon.MyJID;
             viq.From = m_XmppCon.MyJID;
             // The reply is routed by IQ id to MyVcardResult. An error reply raises no event at
             // all.
@@ -906,8 +905,7 @@ namespace agsXMPP.LansaRen
                 // 如果是智能表格信息直接退出
                 if (msg.HasTag(typeof(agsXMPP.protocol.x.data.Data)))
                 {
-                    Element lo = msg.SelectSingleElement(typeof(agsXMPP.protocol.x.data.Data));
-                    agsXMPP.protocol.x.data.Data dataMsg = lo as agsXMPP.protocol.x.data.Data;
+                    agsXMPP.protocol.x.data.Data dataMsg = msg.SelectSingleElement(typeof(agsXMPP.protocol.x.data.Data)) as agsXMPP.protocol.x.data.Data;
                     // Only form-type data messages raise XMessageArrived. Other data types, such
                     // as result or submit, are swallowed by the return below.
                     if (dataMsg.Type == protocol.x.data.XDataFormType.form)
@@ -959,10 +957,9 @@ namespace agsXMPP.LansaRen
 
         private void m_XmppCon_OnError(object sender, Exception ex)
         {
-            string str = ex.Message;
             if (ExceptionEvent != null)
             {
-                ExceptionEvent(str, new EventArgs());
+                ExceptionEvent(ex.Message, new EventArgs());
             }
         }
 
@@ -1237,7 +1234,7 @@ namespace agsXMPP.LansaRen
         public void SendMyPrence()
         {
             // With Show NONE this sends a plain available presence carrying this status text.
-            m_XmppCon.Status = "在线".ToString();
+            m_XmppCon.Status = "在线";
             m_XmppCon.Show = ShowType.NONE;
             m_XmppCon.SendMyPresence();
         }
@@ -1249,7 +1246,7 @@ namespace agsXMPP.LansaRen
         {
             // Status is stored on the connection, so later presences keep carrying VCARD_CHANGED
             // until SendMyPrence resets it.
-            m_XmppCon.Status = "VCARD_CHANGED".ToString();
+            m_XmppCon.Status = "VCARD_CHANGED";
             m_XmppCon.Show = ShowType.NONE;
             m_XmppCon.SendMyPresence();
         }
@@ -1333,7 +1330,7 @@ namespace agsXMPP.LansaRen
             using (TextWriter writer = new StreamWriter(sXMLFileName))
             {
                 // Serializes whatever instance Instance last created or Load last set.
-                serializer.Serialize(writer, m_instace);
+                serializer.Serialize(writer, m_instance);
             }
             return true;
         }
@@ -1349,7 +1346,7 @@ namespace agsXMPP.LansaRen
             using (TextReader reader = new StreamReader(sXMLFileName))
             {
                 // Replaces the object that Instance returns from then on.
-                m_instace = (WorkSpace)serializer.Deserialize(reader);
+                m_instance = (WorkSpace)serializer.Deserialize(reader);
             }
             return true;
         }
