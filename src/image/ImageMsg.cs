@@ -15,7 +15,7 @@ namespace agsXMPP.image
         private byte[] msgImage = new byte[1024 * 200];
         private byte[] fileName = new byte[50];
         private byte[] length = new byte[5];
-        private byte[] l = System.Text.Encoding.UTF8.GetBytes("12345");
+        private byte[] trailer = System.Text.Encoding.UTF8.GetBytes("12345");
         private ArrayList arrayImg = new ArrayList();
 
 
@@ -48,9 +48,9 @@ namespace agsXMPP.image
             count += fileName.Length;
             // This overwrites the 5-byte trailing slot with the incoming bytes in place of its
             // initial value.
-            System.Buffer.BlockCopy(Data, count, l, 0, l.Length);
+            System.Buffer.BlockCopy(Data, count, trailer, 0, trailer.Length);
 
-            count += l.Length;
+            count += trailer.Length;
             // Everything after the 140-byte header is the image, so a 140-byte input gives an
             // empty image.
             int totalLength = Data.Length - count;
@@ -89,9 +89,8 @@ namespace agsXMPP.image
             }
             get
             {
-                string str = System.Text.Encoding.UTF8.GetString(sendId);
                 // Unused bytes are zero padding, trimmed here so the caller sees only the text.
-                return str.Trim('\0');
+                return System.Text.Encoding.UTF8.GetString(sendId).Trim('\0');
             }
 
         }
@@ -109,8 +108,7 @@ namespace agsXMPP.image
             }
             get
             {
-                string str = System.Text.Encoding.UTF8.GetString(receverId);
-                return str.Trim('\0');
+                return System.Text.Encoding.UTF8.GetString(receverId).Trim('\0');
             }
 
         }
@@ -133,8 +131,8 @@ namespace agsXMPP.image
                 count += msgheader.Length;
                 System.Buffer.BlockCopy(fileName, 0, packets, count, fileName.Length);
                 count += fileName.Length;
-                System.Buffer.BlockCopy(l, 0, packets, count, l.Length);
-                count += l.Length;
+                System.Buffer.BlockCopy(trailer, 0, packets, count, trailer.Length);
+                count += trailer.Length;
                 // The image goes last and takes all remaining bytes, matching how the byte
                 // constructor splits input.
                 System.Buffer.BlockCopy(msgImage, 0, packets, count, msgImage.Length);
@@ -156,8 +154,7 @@ namespace agsXMPP.image
             }
             get
             {
-                string str = System.Text.Encoding.UTF8.GetString(msgheader);
-                return str.Trim('\0');
+                return System.Text.Encoding.UTF8.GetString(msgheader).Trim('\0');
             }
 
         }
@@ -177,8 +174,7 @@ namespace agsXMPP.image
             }
             get
             {
-                string str = System.Text.Encoding.UTF8.GetString(fileName);
-                return str.Trim('\0');
+                return System.Text.Encoding.UTF8.GetString(fileName).Trim('\0');
             }
 
         }
@@ -222,7 +218,7 @@ namespace agsXMPP.image
         {
             get
             {
-                return msgheader.Length + receverId.Length + sendId.Length + msgImage.Length + fileName.Length + length.Length + l.Length;
+                return msgheader.Length + receverId.Length + sendId.Length + msgImage.Length + fileName.Length + length.Length + trailer.Length;
             }
         }
 
