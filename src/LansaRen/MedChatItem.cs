@@ -121,7 +121,7 @@ namespace agsXMPP.LansaRen
         /// <summary>
         /// 消息是否显示发送时间
         /// </summary>
-        private bool m_sMsgSendTimeIsShow = false;
+        private bool m_bMsgSendTimeIsShow = false;
 
         /// <summary>
         /// 好友的照片
@@ -263,8 +263,7 @@ namespace agsXMPP.LansaRen
                         JObject PhotoobjJson = JObject.Parse(msg.Body);
                         string url = PhotoobjJson.GetValue("url").ToString();
                         string SuffixName = PhotoobjJson.GetValue("SuffixName").ToString();
-                        string smallUrl = url.Replace(SuffixName, ".small" + SuffixName);
-                        m_sMsgBody = smallUrl;
+                        m_sMsgBody = url.Replace(SuffixName, ".small" + SuffixName);
                         m_sFileName = "[图片]";
                     }
                     catch (Exception)
@@ -429,8 +428,7 @@ namespace agsXMPP.LansaRen
                         JObject PhotoobjJson = JObject.Parse(Messagebody);
                         string url = PhotoobjJson.GetValue("url").ToString();
                         string SuffixName = PhotoobjJson.GetValue("SuffixName").ToString();
-                       string smallUrl = url.Replace(SuffixName, ".small" + SuffixName);
-                        m_sMsgBody = smallUrl;
+                        m_sMsgBody = url.Replace(SuffixName, ".small" + SuffixName);
                         m_sFileName = "[图片]";
                     }
                     catch (Exception)
@@ -461,16 +459,16 @@ namespace agsXMPP.LansaRen
         /// </summary>
         public bool MsgSendTimeIsShow
         {
-            get { return m_sMsgSendTimeIsShow; }
+            get { return m_bMsgSendTimeIsShow; }
             set 
             {
 
                 // Change notification is raised only when the value actually differs. Only this
                 // property and Sound notify, so bindings do not see later changes to MessageBody,
                 // FileName or the photos.
-                if (m_sMsgSendTimeIsShow != value)
+                if (m_bMsgSendTimeIsShow != value)
                 {
-                    m_sMsgSendTimeIsShow = value;
+                    m_bMsgSendTimeIsShow = value;
                     if (PropertyChanged != null)
                         PropertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs("MsgSendTimeIsShow"));
                 }
