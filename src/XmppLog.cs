@@ -45,7 +45,7 @@ namespace agsXMPP
                     output.WriteLine(intface);
                     if (describe != "")
                     {
-                        output.WriteLine(describe + "->" + "");
+                        output.WriteLine(describe + "->");
                     }
                     output.WriteLine(content);
                     output.WriteLine("======================================================");

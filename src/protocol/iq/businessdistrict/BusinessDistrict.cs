@@ -23,12 +23,12 @@ namespace agsXMPP.protocol.iq.businessdistrict
         public BusinessDistrictItem[] GetBusinessDistrict()
         {
             ElementList nl = SelectElements(typeof(BusinessDistrictItem));
-            int i2 = 0;
+            int i = 0;
             BusinessDistrictItem[] items = new BusinessDistrictItem[nl.Count];
             foreach (BusinessDistrictItem item in nl)
             {
-                items[i2] = item;
-                i2++;
+                items[i] = item;
+                i++;
             }
             return items;
         }
@@ -47,12 +47,12 @@ namespace agsXMPP.protocol.iq.businessdistrict
         public RosterItem[] GetRoster()
         {
             ElementList nl = SelectElements(typeof(RosterItem));
-            int i2 = 0;
+            int i = 0;
             RosterItem[] items = new RosterItem[nl.Count];
             foreach (RosterItem item in nl)
             {
-                items[i2] = item;
-                i2++;
+                items[i] = item;
+                i++;
             }
             return items;
         }
